@@ -133,12 +133,12 @@ namespace AppUpdater.UI.Views {
                             this.Dispatcher.BeginInvoke(new Action(() => {
                                 this.UpdateStatusTitle.Text = "DART is running!";
                                 this.UpdateStatusText.Text = "Please close it!";
-                            }));
 
-                            // Wait for close forsce active curreny window
-                            this.Activate();
-                            this.WindowState = WindowState.Normal;
-                            this.Focus();
+                                // Wait for close forsce active curreny window
+                                this.Activate();
+                                this.WindowState = WindowState.Normal;
+                                this.Focus();
+                            }));
 
                             do {
                                 Thread.Sleep(300);
