@@ -24,6 +24,7 @@ namespace AppUpdater.UI.Views {
             if (Environment.GetCommandLineArgs().Contains("start")) {
                 if (DateTime.Today < Properties.Settings.Default.RunDate) {
                     Application.Current.Shutdown();
+                    return;
                 }
             }
 
